@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Resources;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+using quadetor.Models;
+using quadetor.Services;
+using quadetor.Views;
+
+namespace quadetor.ViewModels
+{
+    /// <summary>
+    /// Estimate screen: sends the typed meter index for an estimate, then lets the customer
+    /// photograph the meter. Contract fields are copied from App once, at construction.
+    /// </summary>
+    public class ReleverPhotoViewModel : BaseViewModel, INotifyPropertyChanged
+    {
+        public int NUM_CONTRAT { get; set; }
+        public int PAYEUR { get; set; }
+        public int POSITION { get; set; }
+
+        public int UTILISATEUR { get; set; }
+        public long SOLDE { get; set; }
+        public string NOM { get; set; }
+        public string ADRESSE { get; set; }
+        public string ADR_PHYSIQUE { get; set; }
+        public string NUM_PL { get; set; }
+        public string CODE_CPTEUR { get; set; }
+        public string IMAGE { get; set; }
+        public Contrats contrat { get; set; }
+
+        public string IndexA { get; set; }
+
+
+        public string LblConso { get; set; }
+
+        public string MsgErreur { get; set; }
+
+        public bool StackLayoutVisible { get; set; }
+
+        public string LblMontant { get; set; }
+
+        private readonly Acr.UserDialogs.IUserDialogs dialogs;
+        public Facture factures { get; set; }
+
+        public ObservableCollection<Facture> FactPaieList { get; set; }
+        public Command LoadFactPaieCommand { get; set; }
+        public ICommand LancerSimulationCommand { get; set; }
+        public ICommand CmdPhotoClick { get; set; }
+        bool _personelCustomer_IsVisible;
+        /// <summary>
+        /// The backing field name differs from the property name; the change notification uses the
+        /// property name, which is what bindings listen for.
+        /// </summary>
+        public bool ResultatEstimation_IsVisible { get { return _personelCustomer_IsVisible; } set { _personelCustomer_IsVisible = value; OnPropertyChanged("ResultatEstimation_IsVisible"); } }
+
+        bool _BtnIndexVisible;
+        public bool BtnIndexVisible { get { return _BtnIndexVisible; } set { _BtnIndexVisible = value; OnPropertyChanged("BtnIndexVisible"); } }
+
+        bool _PhotoVisible;
+        public bool PhotoVisible { get { return _PhotoVisible; } set { _PhotoVisible = value; OnPropertyChanged("PhotoVisible"); } }
+
+        bool _BtnSendVisible;
+        public bool BtnSendVisible { get { return _BtnSendVisible; } set { _BtnSendVisible = value; OnPropertyChanged("BtnSendVisible"); } }
+
+        bool _BtnphotoImageSource;
+        public bool BtnphotoImageSource { get { return _BtnphotoImageSource; } set { _BtnphotoImageSource = value; OnPropertyChanged("BtnphotoImageSource"); } }
+
+        bool _BtnIndexIsEnabled;
+        public bool BtnIndexIsEnabled { get { return _BtnIndexIsEnabled; } set { _BtnIndexIsEnabled = value; OnPropertyChanged("BtnIndexIsEnabled"); } }
+
+        private Xamarin.Forms.Image photoImageSource;
+
+        private readonly ApiServices _apiServices;
+
+        /// <summary>
+        /// The setter raises the change under the field name "photoImageSource", so a binding on
+        /// PhotoImageSource is not told when the whole Image is replaced.
+        /// </summary>
+        public Xamarin.Forms.Image PhotoImageSource
+        {
+            get
+            {
+                return photoImageSource;
+            }
+            set
+            {
+                photoImageSource = value;
+                OnPropertyChanged("photoImageSource");
+            }
+        }
+
+        /// <summary>
+        /// Button visibility and enabled state are set through the backing fields, so no change
+        /// notification is raised before the page binds.
+        /// </summary>
+        public ReleverPhotoViewModel()
+        {
+            dialogs = UserDialogs.Instance;
+            _BtnIndexVisible = true;
+            _BtnIndexIsEnabled = true;
+            _apiServices = new ApiServices();
+            // Any exception while copying App state is sent to App Center with device and contract
+            // details, and the view model stays half-filled.
+            try
+            {
+                Title = "Estimer Conso  - Contrat N° " + App.NUM_CONTRAT.ToString();
+                LancerSimulationCommand = new Command(async () => await LancerSimulation());
+                CmdPhotoClick = new Command(async () => await ChargerPhoto());
+                var FactPaieCommand = new ReleverPhotoPage();
+                FactPaieList = new ObservableCollection<Facture>();
+                StackLayoutVisible = false;
+
+                ResultatEstimation_IsVisible = false;
+                NUM_CONTRAT = App.NUM_CONTRAT;
+                OnPropertyChanged("NUM_CONTRAT");
+
+                NUM_PL = App.NUM_PL;
+                OnPropertyChanged("NUM_PL");
+
+                IndexA = App.IndexA;
+                OnPropertyChanged("IndexA");
+
+                ADRESSE = App.ADRESSE;
+                OnPropertyChanged("ADRESSE");
+
+                SOLDE = App.SOLDE;
+                OnPropertyChanged("SOLDE");
+
+
+                NOM = App.NOM;
+                OnPropertyChanged("NOM");
+
+                CODE_CPTEUR = App.CODE_CPTEUR;
+                OnPropertyChanged("CODE_CPTEUR");
+            }
+            catch (Exception ex)
+            {
+                var properties = new Dictionary<string, string> { { "Devise", DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() }, { "Contrat", App.NUM_CONTRAT.ToString() } };
+                Crashes.TrackError(ex, properties);
+            }
+        }
+
+
+        /// <summary>
+        /// The request runs only when NetworkCheck reports a connection; otherwise the alert below
+        /// is shown. IsBusy drops a second tap while a request is in flight.
+        /// </summary>
+        private async Task LancerSimulation()
+        {
+
+            if (NetworkCheck.IsInternet())
+            {
+                if (IsBusy)
+                    return;
+
+                IsBusy = true;
+                try
+                {
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    client.DefaultRequestHeaders.Add("Authorization", App.Token);
+                    // The index is appended to the query string as typed, without URL encoding, so
+                    // spaces or '&' in IndexA change the query.
+                    HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "estimation?NUM_CONTRAT=" + App.NUM_CONTRAT.ToString() + "&COMPTEUR=" + App.CODE_CPTEUR + "&INDEX=" + IndexA);
+
+                    if (response.IsSuccessStatusCode)
+                    {
+                        string resultats = await response.Content.ReadAsStringAsync();
+                        // The body must be a JSON object with a "Data" array. A missing "Data"
+                        // makes SelectToken return null, and the exception lands in the catch.
+                        JObject o = JsonConvert.DeserializeObject<dynamic>(resultats);
+                        var result = o.SelectToken("Data").ToObject<List<Estimation>>();
+                        FactPaieList.Clear();
+                        // With several rows, the last one decides which buttons are shown and what
+                        // message appears. With an empty array, nothing changes except
+                        // StackLayoutVisible.
+                        foreach (var item in result)
+                        {
+                            // An empty MESSAGE means the estimate was accepted: the index entry
+                            // locks and the photo step opens. A null MESSAGE throws here and is
+                            // caught below.
+                            if (item.MESSAGE.Equals(""))
+                            {
+                                MsgErreur = "-- Résultat de votre estimation -- ";
+                                OnPropertyChanged("MsgErreur");
+                                PhotoVisible = true;
+                                BtnIndexVisible = false;
+                                BtnphotoImageSource = true;
+                                BtnIndexIsEnabled = false;
+                                IndexA = IndexA;
+                            }
+                            else
+                            {
+                                PhotoVisible = false;
+                                BtnIndexVisible = true;
+                                BtnphotoImageSource = false;
+                                BtnIndexIsEnabled = true;
+                                MsgErreur = item.MESSAGE;
+                                OnPropertyChanged("MsgErreur");
+                            }
+                        }
+                        StackLayoutVisible = true;
+                        return;
+                    }
+                    // A non-success status hides the result panel silently. StackLayoutVisible
+                    // raises no notification, so the view only picks it up on the next rebind.
+                    StackLayoutVisible = false;
+                    return;
+                }
+                catch (Exception ex)
+                {
+                    StackLayoutVisible = false;
+                    ResultatEstimation_IsVisible = false;
+                    var properties = new Dictionary<string, string> { { "Devise", DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() }, { "Contrat", App.NUM_CONTRAT.ToString() } };
+                    Crashes.TrackError(ex, properties);
+                    return;
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
+            }
+
+            // This is also reached after the early return on IsBusy, because that return leaves
+            // the whole method.
+            dialogs.Alert("Vérifiez votre connexion Internet et réessayer ", "Absence de connexion internet", "ESSAYER DE NOUVEAU");
+
+
+
+        }
+
+
+        /// <summary>
+        /// Takes a photo with the camera and shows it in the existing Image. Nothing is uploaded
+        /// here.
+        /// </summary>
+        private async Task ChargerPhoto()
+        {
+            await CrossMedia.Current.Initialize();
+
+            if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
+            {
+                dialogs.Alert("No Camera", ":( No camera available.", "OK");
+                return;
+            }
+
+            // The file name starts with the current index, so two photos for the same index use
+            // the same name in the "quadetor" directory.
+            var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+            {
+                Directory = "quadetor",
+                Name = IndexA + "file.jpg"
+            });
+
+            // A null file means the user cancelled the camera.
+            if (file == null)
+                return;
+
+
+            // The stream is opened lazily, each time the image source asks for it. This needs
+            // photoImageSource to have been set by the page; otherwise it is null here.
+            photoImageSource.Source = ImageSource.FromStream(() =>
+            {
+                return file.GetStream();
+            });
+
+
+
+        }
+
+    }
+}

@@ -173,7 +173,7 @@ namespace quadetor
     public class Constants
     {
 
-        public static string BaseApiAddress { get { return "https://www.utility-portal.example/api/"; } }
+        public static string BaseApiAddress { get { return Environment.GetEnvironmentVariable("QUADETOR_API") ?? "https://www.utility-portal.example/api/"; } }
 
     }
 }

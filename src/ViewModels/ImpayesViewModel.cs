@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using quadetor.Models;
 using System.Collections.Generic;
 using Acr.UserDialogs;
-using Xamarin.Forms.Internals;
 using Newtonsoft.Json.Linq;
 using quadetor.Views;
 

@@ -7,8 +7,6 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
 using quadetor.Models;
 using quadetor.Services;
 using System.Collections.Generic;

@@ -425,8 +425,8 @@ namespace quadetor.ViewModels
                                 App.IndexA = IndexAEntry;
                                  
 
-                                ReleverIndexPhotoPage releverIndexIndexPhotoPage = new ReleverIndexPhotoPage();
-                                await Application.Current.MainPage.Navigation.PushModalAsync(new ReleverIndexPhotoPage(new ReleverIndexPhotoViewModel(Relevelocal, IndexAEntry)));
+                                ReleverPhotoPage releverIndexIndexPhotoPage = new ReleverPhotoPage();
+                                await Application.Current.MainPage.Navigation.PushModalAsync(new ReleverPhotoPage(new ReleverPhotoViewModel(Relevelocal, IndexAEntry)));
 
                             }
                             else

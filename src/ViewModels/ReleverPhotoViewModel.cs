@@ -6,6 +6,7 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Resources;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
@@ -62,6 +63,7 @@ namespace quadetor.ViewModels
         public Command LoadFactPaieCommand { get; set; }
         public ICommand LancerSimulationCommand { get; set; }
         public ICommand CmdPhotoClick { get; set; }
+        public ICommand EnvoyerCommand { get; set; }
         bool _personelCustomer_IsVisible;
         /// <summary>
         /// The backing field name differs from the property name; the change notification uses the
@@ -85,6 +87,8 @@ namespace quadetor.ViewModels
         public bool BtnIndexIsEnabled { get { return _BtnIndexIsEnabled; } set { _BtnIndexIsEnabled = value; OnPropertyChanged("BtnIndexIsEnabled"); } }
 
         private Xamarin.Forms.Image photoImageSource;
+
+        private MediaFile photoFile;
 
         private readonly ApiServices _apiServices;
 
@@ -122,7 +126,7 @@ namespace quadetor.ViewModels
                 Title = "Estimer Conso  - Contrat N° " + App.NUM_CONTRAT.ToString();
                 LancerSimulationCommand = new Command(async () => await LancerSimulation());
                 CmdPhotoClick = new Command(async () => await ChargerPhoto());
-                var FactPaieCommand = new ReleverPhotoPage();
+                EnvoyerCommand = new Command(async () => await EnvoyerReleve());
                 FactPaieList = new ObservableCollection<Facture>();
                 StackLayoutVisible = false;
 
@@ -154,6 +158,15 @@ namespace quadetor.ViewModels
                 var properties = new Dictionary<string, string> { { "Devise", DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() }, { "Contrat", App.NUM_CONTRAT.ToString() } };
                 Crashes.TrackError(ex, properties);
             }
+        }
+
+        /// <summary>
+        /// The photo step of a reading: the index accepted on the reading's page is shown.
+        /// </summary>
+        public ReleverPhotoViewModel(Releve releve, string indexA) : this()
+        {
+            IndexA = indexA;
+            OnPropertyChanged("IndexA");
         }
 
 
@@ -205,6 +218,11 @@ namespace quadetor.ViewModels
                                 BtnphotoImageSource = true;
                                 BtnIndexIsEnabled = false;
                                 IndexA = IndexA;
+                                LblConso = item.CONSOMMATION.ToString();
+                                OnPropertyChanged("LblConso");
+                                LblMontant = item.MONTANT.ToString();
+                                OnPropertyChanged("LblMontant");
+                                ResultatEstimation_IsVisible = true;
                             }
                             else
                             {
@@ -212,6 +230,7 @@ namespace quadetor.ViewModels
                                 BtnIndexVisible = true;
                                 BtnphotoImageSource = false;
                                 BtnIndexIsEnabled = true;
+                                ResultatEstimation_IsVisible = false;
                                 MsgErreur = item.MESSAGE;
                                 OnPropertyChanged("MsgErreur");
                             }
@@ -248,8 +267,8 @@ namespace quadetor.ViewModels
 
 
         /// <summary>
-        /// Takes a photo with the camera and shows it in the existing Image. Nothing is uploaded
-        /// here.
+        /// Takes a photo with the camera and shows it in the page's Image, then shows the send
+        /// button; EnvoyerReleve uploads it.
         /// </summary>
         private async Task ChargerPhoto()
         {
@@ -274,13 +293,66 @@ namespace quadetor.ViewModels
                 return;
 
 
-            // The stream is opened lazily, each time the image source asks for it. This needs
-            // photoImageSource to have been set by the page; otherwise it is null here.
+            // The stream is opened lazily, each time the image source asks for it. The page hands
+            // its Image over in PhotoImageSource.
             photoImageSource.Source = ImageSource.FromStream(() =>
             {
                 return file.GetStream();
             });
+            photoFile = file;
+            BtnSendVisible = true;
 
+        }
+
+        /// <summary>
+        /// Posts the contract, the index and the photo as the customer's reading, which then waits
+        /// for the utility's check; the user is told and the photo step closes.
+        /// </summary>
+        private async Task EnvoyerReleve()
+        {
+            if (NetworkCheck.IsInternet())
+            {
+                if (IsBusy)
+                    return;
+
+                IsBusy = true;
+                try
+                {
+                    var photo = new MemoryStream();
+                    using (Stream stream = photoFile.GetStream())
+                        stream.CopyTo(photo);
+
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    client.DefaultRequestHeaders.Add("Authorization", App.Token);
+                    var body = new StringContent(JsonConvert.SerializeObject(new { NUM_CONTRAT = App.NUM_CONTRAT, INDEX = IndexA, PHOTO = photo.ToArray() }), Encoding.UTF8, "application/json");
+                    HttpResponseMessage response = await client.PostAsync(Constants.BaseApiAddress + "releve", body);
+
+                    if (response.IsSuccessStatusCode)
+                    {
+                        await dialogs.AlertAsync("Votre relève a été envoyée, elle sera étudiée par nos services.", "Relève envoyée", "OK");
+                        await Application.Current.MainPage.Navigation.PopModalAsync();
+                    }
+                    else
+                    {
+                        dialogs.Alert(response.StatusCode.ToString());
+                    }
+                }
+                catch (Exception ex)
+                {
+                    dialogs.Alert(ex.Message);
+                    var properties = new Dictionary<string, string> { { "Devise", DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() }, { "Contrat", App.NUM_CONTRAT.ToString() } };
+                    Crashes.TrackError(ex, properties);
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
+                return;
+            }
+
+            dialogs.Alert("Vérifiez votre connexion Internet et réessayer ", "Absence de connexion internet", "ESSAYER DE NOUVEAU");
 
 
         }

@@ -95,7 +95,6 @@ namespace quadetor.Views {
         
         protected override void OnDisappearing() {
             base.OnDisappearing();
-            ContratsListView.ItemSelected -= OnItemSelected;
         }
     }
 }

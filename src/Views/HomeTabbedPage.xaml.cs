@@ -1,4 +1,3 @@
-using quadetor.Views.Dashboard;
 using System.Timers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Newtonsoft.Json;
 using Microsoft.AppCenter.Analytics;
 using System.Collections.Generic;

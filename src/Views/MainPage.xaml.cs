@@ -1,6 +1,4 @@
 using quadetor.Models;
-using quadetor.Resources;
-using quadetor.Session;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -38,22 +36,22 @@ namespace quadetor.Views
             {
                 switch (id)
                 {
-                    case (int)MenuEntry.Home:
+                    case (int)MenuItemType.HomeTabbed:
                         MenuPages.Add(id, new NavigationPage(new HomeTabbedPage()));
                         break;
-                    case (int)MenuEntry.Contrats:
+                    case (int)MenuItemType.Contrats:
                         MenuPages.Add(id, new NavigationPage(new ContratsPage()));
                         break;
-                    case (int)MenuEntry.Profile:
+                    case (int)MenuItemType.Profile:
                         MenuPages.Add(id, new NavigationPage(new ProfilePage()));
                         break;
-                    case (int)MenuEntry.Contact:
+                    case (int)MenuItemType.ContactsWelnetor:
                         MenuPages.Add(id, new NavigationPage(new ContactsWelnetorPage()));
                         break;
-                    case (int)MenuEntry.About:
+                    case (int)MenuItemType.About:
                         MenuPages.Add(id, new NavigationPage(new AboutPage()));
                         break;
-                    case (int)MenuEntry.Login:
+                    case (int)MenuItemType.Login:
                         MenuPages.Add(id, new NavigationPage(new LoginPage()));
                         break;
 

@@ -19,12 +19,12 @@ namespace quadetor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PortefeuillePage : ContentPage
     {
-        PortefeuilleViewModel viewModel;
+        ImpayesViewModel viewModel;
         private bool isDownloading = true;
         public IDownloadFile File;
 
      
-        public PortefeuillePage(PortefeuilleViewModel viewModel)
+        public PortefeuillePage(ImpayesViewModel viewModel)
         {
             InitializeComponent();
 
@@ -40,7 +40,7 @@ namespace quadetor.Views
         {
             InitializeComponent();
 
-            BindingContext = viewModel = new PortefeuilleViewModel();
+            BindingContext = viewModel = new ImpayesViewModel();
         }
 
         async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)
@@ -134,18 +134,19 @@ namespace quadetor.Views
             {
                 var manager = CrossDownloadManager.Current;
 
-                var file = manager.CreateDownloadFile(FileName);
+                File = manager.CreateDownloadFile(FileName);
 
-                manager.Start(file, true);
+                manager.Start(File, true);
                 // Busy-waits on a worker thread, checking the status until it leaves INITIALIZED,
                 // PENDING or RUNNING. PAUSED also ends the loop.
                 while (isDownloading)
                 {
-                    isDownloading = IsDownloading(file);
+                    isDownloading = IsDownloading(File);
                 }
             });
-            // When the loop exits, isDownloading is always false, so this alert is never shown.
-            if (isDownloading == true)
+            // The loop ends once the download has left INITIALIZED, PENDING or RUNNING; only a
+            // completed file is reported.
+            if (File.Status == DownloadFileStatus.COMPLETED)
             {
                 await DisplayAlert("Status", "Arquivo baixado", "OK");
             }

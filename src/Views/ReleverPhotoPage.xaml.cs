@@ -18,6 +18,13 @@ namespace quadetor.Views {
 			// Overrides the XAML-declared view model, keeping viewModel and the bindings on one
 			// instance.
 			base.BindingContext = viewModel = new quadetor.ViewModels.ReleverPhotoViewModel();
+			viewModel.PhotoImageSource = PhotoImage;
+		}
+
+		public ReleverPhotoPage(quadetor.ViewModels.ReleverPhotoViewModel viewModel) {
+			this.InitializeComponent();
+			base.BindingContext = this.viewModel = viewModel;
+			viewModel.PhotoImageSource = PhotoImage;
 		}
 
 		protected override void OnAppearing()
@@ -26,7 +33,7 @@ namespace quadetor.Views {
 			// Each appearance builds a fresh view model, so an earlier photo or error message is
 			// discarded.
 			base.BindingContext = viewModel = new quadetor.ViewModels.ReleverPhotoViewModel();
-
+			viewModel.PhotoImageSource = PhotoImage;
 		
 		}
 	}

@@ -6,8 +6,6 @@ using quadetor.Services;
 using quadetor.Views;
 using quadetor.ViewModels;
 using ImageCircle.Forms.Plugin.Abstractions;
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
 
 namespace quadetor.Views
 {

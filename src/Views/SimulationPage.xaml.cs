@@ -7,13 +7,13 @@ namespace quadetor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SimulationPage : ContentPage
     {
-        SimulationViewModel viewModel;
+        ReleverPhotoViewModel viewModel;
         public object MyChart { get; private set; }
 
         /// <summary>
         /// Overrides the view model the XAML already assigns.
         /// </summary>
-        public SimulationPage(SimulationViewModel viewModel)
+        public SimulationPage(ReleverPhotoViewModel viewModel)
         {
             InitializeComponent();
 
@@ -24,7 +24,7 @@ namespace quadetor.Views
         {
             InitializeComponent();
 
-            BindingContext = viewModel = new SimulationViewModel();
+            BindingContext = viewModel = new ReleverPhotoViewModel();
         }
 
         protected override void OnAppearing()
@@ -34,7 +34,7 @@ namespace quadetor.Views
             // Each appearance replaces the view model, so the entered index and last result are
             // discarded on return to the page, and any view model passed to the constructor is
             // lost.
-            BindingContext = viewModel = new SimulationViewModel();
+            BindingContext = viewModel = new ReleverPhotoViewModel();
         }
     }
 }

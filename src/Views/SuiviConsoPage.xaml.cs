@@ -8,9 +8,9 @@ namespace quadetor.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SuiviConsoPage : ContentPage
     {
-        private SuiviConsoViewModel viewModel;
+        private ImpayesViewModel viewModel;
 
-        public SuiviConsoPage(SuiviConsoViewModel viewModel)
+        public SuiviConsoPage(ImpayesViewModel viewModel)
         {
             InitializeComponent();
 
@@ -23,7 +23,7 @@ namespace quadetor.Views
         {
             InitializeComponent();
 
-            BindingContext = viewModel = new SuiviConsoViewModel();
+            BindingContext = viewModel = new ImpayesViewModel();
         }
 
         protected override void OnAppearing()
@@ -36,7 +36,7 @@ namespace quadetor.Views
             {
                 viewModel.LoadFactPaieCommand.Execute(null);
             }
-            BindingContext = viewModel = new SuiviConsoViewModel();
+            BindingContext = viewModel = new ImpayesViewModel();
         }
 
         protected override void OnDisappearing()

@@ -133,7 +133,6 @@ namespace quadetor.ViewModels
                         {
                             // An empty list is treated as an expired or bad session.
                             NotDataPage = "true";
-                            IsBusy = false;
                             NotDataPageMsg = "Un problème est survenu lors de recherche de contrats ou votre session a expiré.";
                             OnPropertyChanged("NotDataPage");
                             OnPropertyChanged("NotDataPageMsg");

@@ -2,8 +2,9 @@
 // sets the phone idiom and Device.PlatformServices, registers what Xamarin.Forms asks of a platform
 // (system resources, and Application.Properties kept in a file of the device's data folder), sets the
 // dialogs, then starts the app. The app runs on one main thread with this SynchronizationContext, so
-// the phone knows when its async work is done; Appearing and Disappearing are raised on the pages that
-// come to the top or leave it. The device host (Program.cs) and the tests both start the app through it.
+// the phone knows when its async work is done; the pages that come to the top count as rendered and
+// get Appearing, those that leave it get Disappearing. The device host (Program.cs) and the tests
+// both start the app through it.
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -125,6 +126,7 @@ namespace Host
                 if (changed)
                 {
                     shown.Add(next);
+                    next.IsPlatformEnabled = true;
                     next.SendAppearing();
                 }
             }

@@ -33,6 +33,7 @@ namespace quadetor.Tests
             Assert.Contains("{ name: '2025' ,data: [240,250, ] }", chart);
             Assert.Contains("{ name: '2026' ,data: [120,350,0,0,0,370,280,300, ] }", chart);
             Assert.Contains("categories: ['Avr' ,'Mai' ,'Juin' ,", chart);
+            Assert.Contains("> open: https://www.billing.example/tmp_files/700101.pdf", device.Do("pick 1"));
         }
 
         [Fact]

@@ -11,6 +11,24 @@ namespace quadetor.Tests
     {
         static string Row(string text, int row) => text.Split('\n').First(l => l.StartsWith("  " + row + ". "));
 
+        /// <summary>Amina's reading that waits for her index, on its page.</summary>
+        static Device OnTheWaitingReading()
+        {
+            var device = new Device();
+            device.SignIn("amina", "amina2026");
+            device.Do("pick 1");
+            device.Do("pick 1");
+            return device;
+        }
+
+        static Device AtThePhotoStep()
+        {
+            var device = OnTheWaitingReading();
+            device.Do("type INDEX COMPTEUR = 12700");
+            device.Do("tap OK, Valider");
+            return device;
+        }
+
         [Fact]
         public void ReadingsGetTheirStatusFromTheRules()
         {
@@ -70,10 +88,7 @@ namespace quadetor.Tests
         [Fact]
         public void TheIndexStepRefusesAnIndexBelowTheLastAndOpensThePhotoStepOtherwise()
         {
-            using var device = new Device();
-            device.SignIn("amina", "amina2026");
-            device.Do("pick 1");
-            device.Do("pick 1");
+            using var device = OnTheWaitingReading();
 
             device.Do("type INDEX COMPTEUR = 12000");
             var text = device.Do("tap OK, Valider");
@@ -89,16 +104,10 @@ namespace quadetor.Tests
         [Fact]
         public void ThePhotoStepSendsTheIndexWithThePhoto()
         {
-            using var device = new Device();
+            using var device = AtThePhotoStep();
             var picture = Path.Combine(device.Home, "meter.jpg");
-            Directory.CreateDirectory(device.Home);
             File.WriteAllBytes(picture, new byte[1234]);
             Environment.SetEnvironmentVariable("QUADETOR_CAMERA", picture);
-            device.SignIn("amina", "amina2026");
-            device.Do("pick 1");
-            device.Do("pick 1");
-            device.Do("type INDEX COMPTEUR = 12700");
-            device.Do("tap OK, Valider");
 
             var text = device.Do("tap PHOTO");
             Assert.Contains("[photo: 1234 bytes]", text);
@@ -114,12 +123,7 @@ namespace quadetor.Tests
         [Fact]
         public void ThePhotoStepWithoutCameraSaysSo()
         {
-            using var device = new Device();
-            device.SignIn("amina", "amina2026");
-            device.Do("pick 1");
-            device.Do("pick 1");
-            device.Do("type INDEX COMPTEUR = 12700");
-            device.Do("tap OK, Valider");
+            using var device = AtThePhotoStep();
 
             var text = device.Do("tap PHOTO");
 

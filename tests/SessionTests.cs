@@ -1,4 +1,5 @@
 using Plugin.Connectivity;
+using quadetor.Services;
 using quadetor.ViewModels;
 using quadetor.Views;
 using Xamarin.Forms;
@@ -99,6 +100,17 @@ namespace quadetor.Tests
             Assert.Equal(50012, App.NUM_CONTRAT);
             Assert.Equal("PROFESSIONNEL", App.TARIF);
             Assert.Contains("Ma relève - Contrat N° 50012", device.Text);
+        }
+
+        [Fact]
+        public void OnlyAnOlderAppIsToldOfTheNewVersion()
+        {
+            using var device = new Device();
+
+            Assert.DoesNotContain("Nouvelle version", device.SignIn("amina", "amina2026"));
+            var text = device.Run(async () => await new ApiServices().GetVersion("0.9.2"));
+
+            Assert.Contains("> alert: Nouvelle version | Une nouvelle version (1.0.0) de l'application est disponible.", text);
         }
 
         [Fact]

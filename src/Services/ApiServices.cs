@@ -31,12 +31,16 @@ namespace quadetor.Services
             return client;
         }
 
-        async Task<JArray> GetDataAsync(string query, string token)
+        async Task<string> GetBodyAsync(string query, string token)
         {
             HttpResponseMessage response = await NewClient(token).GetAsync(Constants.BaseApiAddress + query);
             response.EnsureSuccessStatusCode();
-            JObject content = JObject.Parse(await response.Content.ReadAsStringAsync());
-            return (JArray)content["Data"];
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        async Task<JArray> GetDataAsync(string query, string token)
+        {
+            return (JArray)JObject.Parse(await GetBodyAsync(query, token))["Data"];
         }
 
         /// <summary>
@@ -75,11 +79,9 @@ namespace quadetor.Services
             return (await GetDataAsync("contrats?ID_CLIENT=" + idClient, App.Token)).ToObject<List<Contrats>>();
         }
 
-        public async Task<string> GetMsgView()
+        public Task<string> GetMsgView()
         {
-            HttpResponseMessage response = await NewClient(App.Token).GetAsync(Constants.BaseApiAddress + "message");
-            response.EnsureSuccessStatusCode();
-            return await response.Content.ReadAsStringAsync();
+            return GetBodyAsync("message", App.Token);
         }
 
         /// <summary>

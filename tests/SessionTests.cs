@@ -139,15 +139,21 @@ namespace quadetor.Tests
         }
 
         [Fact]
-        public void SignOutClearsTheSessionAlsoAfterARestart()
+        public void SignOutClearsTheSessionForTheNextClientAndAfterARestart()
         {
             using var device = new Device();
-            device.SignIn("omar", "omar2026");
+            device.SignIn("amina", "amina2026");
+            device.Do("pick 2");
 
             device.Do("menu Déconnexion");
 
             Assert.IsType<LoginPage>(device.Phone.App.MainPage);
             Assert.Null(App.Token);
+            Assert.Contains("Aucun contrat trouvé", device.SignIn("fatouma", "fatouma2026"));
+            Assert.IsType<LoginPage>(device.Phone.App.MainPage);
+            Assert.Contains("Contrat N° 50021", device.SignIn("omar", "omar2026"));
+            Assert.DoesNotContain("Amina", device.Text);
+            device.Do("menu Déconnexion");
             device.Start();
             Assert.IsType<LoginPage>(device.Phone.App.MainPage);
         }

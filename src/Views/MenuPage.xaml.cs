@@ -48,6 +48,7 @@ namespace quadetor.Views
                     App.IdClient = 0;
                     App.NomClient = null;
                     App.Token = null;
+                    App.NUM_CONTRAT = 0;
                     Application.Current.Properties["IsLoggedIn"] = "false";
                     Application.Current.Properties["Adresse "] = null;
                     Application.Current.Properties["TEL "] = null;

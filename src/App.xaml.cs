@@ -161,7 +161,7 @@ namespace quadetor
         {
             // The contract number is sent as "0" when NUM_CONTRAT has never been set.
             Crashes.TrackError(ex, new Dictionary<string, string> {
-            { "Devise", DeviceInfo.Platform.ToString()+ "," + DeviceInfo.Platform.ToString() + "," +DeviceInfo.VersionString.ToString()+ "," + DeviceInfo.Manufacturer.ToString()+ "," + DeviceInfo.Model.ToString()},
+            { "Devise", DeviceInfo.Name.ToString()+ "," + DeviceInfo.Platform.ToString() + "," +DeviceInfo.VersionString.ToString()+ "," + DeviceInfo.Manufacturer.ToString()+ "," + DeviceInfo.Model.ToString()},
             { "Contrat", NUM_CONTRAT.ToString() }});
         }
 

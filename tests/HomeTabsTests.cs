@@ -34,6 +34,12 @@ namespace quadetor.Tests
             Assert.Contains("{ name: '2026' ,data: [120,350,0,0,0,370,280,300, ] }", chart);
             Assert.Contains("categories: ['Avr' ,'Mai' ,'Juin' ,", chart);
             Assert.Contains("> open: https://www.billing.example/tmp_files/700101.pdf", device.Do("pick 1"));
+
+            device.Do("network off");
+            device.Do("tab Simulation");
+            text = device.Do("tab Accueil");
+            Assert.Contains("1. FACTURE ENERGIE PERIODIQUE | N°: 700101", text);
+            Assert.DoesNotContain("Absence de connexion internet", text);
         }
 
         [Fact]
@@ -77,6 +83,10 @@ namespace quadetor.Tests
             Assert.Contains("[web page]", text);
             var chart = ((ImpayesViewModel)device.Page<SuiviConsoPage>().BindingContext).ReportHtml;
             Assert.Contains("{ name: '2026' ,data: [400, ] }", chart);
+
+            device.Do("network off");
+            device.Do("tab Simulation");
+            Assert.DoesNotContain("Absence de connexion internet", device.Do("tab Suivi Conso"));
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace quadetor.Tests
             Assert.EndsWith("Consommation :    350 (kWh) | Facturation en cours", Row(text, 8));
             Assert.EndsWith("| ...", Row(text, 9));
             var colours = ((RelevesViewModel)device.Page<RelevesPage>().BindingContext).FactPaieList.Select(r => r.COULEUR).Take(3);
-            Assert.Equal(new[] { "#FFFFF", "#e7ffec", "#e7ffec" }, colours);
+            Assert.Equal(new[] { "#FFFFFF", "#e7ffec", "#e7ffec" }, colours);
         }
 
         [Fact]

@@ -33,7 +33,8 @@ namespace quadetor.Services
 
         async Task<string> GetBodyAsync(string query, string token)
         {
-            HttpResponseMessage response = await NewClient(token).GetAsync(Constants.BaseApiAddress + query);
+            using HttpClient client = NewClient(token);
+            using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + query);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }
@@ -50,7 +51,8 @@ namespace quadetor.Services
         public async Task<bool> LoginAsync(string username, string password)
         {
             var body = new StringContent(JsonConvert.SerializeObject(new { USERNAME = username, PASSWORD = password }), Encoding.UTF8, "application/json");
-            HttpResponseMessage response = await NewClient(null).PostAsync(Constants.BaseApiAddress + "login", body);
+            using HttpClient http = NewClient(null);
+            using HttpResponseMessage response = await http.PostAsync(Constants.BaseApiAddress + "login", body);
             if (!response.IsSuccessStatusCode)
                 return false;
 

@@ -19,7 +19,7 @@ namespace quadetor.Services
         {
             if (forceRefresh && NetworkCheck.IsInternet())
             {
-                var client = new HttpClient { BaseAddress = new Uri(App.AzureBackendUrl + "/") };
+                using var client = new HttpClient { BaseAddress = new Uri(App.AzureBackendUrl + "/") };
                 string json = await client.GetStringAsync("api/item");
                 items = JObject.Parse(json)["Data"].ToObject<List<Item>>();
             }

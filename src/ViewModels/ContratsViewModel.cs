@@ -72,12 +72,12 @@ namespace quadetor.ViewModels
                     int Idclient = Convert.ToInt32(Application.Current.Properties["IdClient "].ToString());
                     string Token = Application.Current.Properties["Token "].ToString();
                     ContratsList.Clear();
-                    HttpClient tk = new HttpClient();
+                    using HttpClient tk = new HttpClient();
                     tk.DefaultRequestHeaders.Accept.Clear();
                     tk.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     // The token is sent as-is in the Authorization header, with no scheme prefix.
                     tk.DefaultRequestHeaders.Add("Authorization", Token);
-                    HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + Idclient);
+                    using HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + Idclient);
                     if (msh.IsSuccessStatusCode)
                     {
 

@@ -61,13 +61,13 @@ namespace quadetor.ViewModels
 
 
                 ContratsList.Clear();
-                HttpClient tk = new HttpClient();
+                using HttpClient tk = new HttpClient();
                 tk.DefaultRequestHeaders.Accept.Clear();
                 tk.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 // Uses App.Token rather than the stored property, so it depends on the in-memory
                 // session being set.
                 tk.DefaultRequestHeaders.Add("Authorization", App.Token);
-                HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + App.IdClient);
+                using HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + App.IdClient);
                 if (msh.IsSuccessStatusCode)
                 {
 
@@ -99,16 +99,15 @@ namespace quadetor.ViewModels
               
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-              
+                Acr.UserDialogs.UserDialogs.Instance.Alert("Oups une erreur s'est produite. veuillez réessayer plus tard !");
+                ((App)Application.Current).TrackError(ex);
             }
             finally
             {
 
-                // Clearing IsBusy here lets the command run again even after an error, which the
-                // catch block otherwise ignores.
+                // Clearing IsBusy here lets the command run again even after an error.
                 IsBusy = false;
             }
         }

@@ -145,13 +145,17 @@ namespace quadetor.ViewModels
                 {
                     ReportHtmlTest2 = ReportHtmlTest2 + "{ name: '"+conso.Annee+"' ,data: [";
 
-                    // Values below zero are dropped rather than plotted, so a year's data array
-                    // can be shorter than its category list and later points shift left.
+                    // Values below zero are not plotted: null keeps the later points under their
+                    // own months.
                     foreach (int cons in conso.Consos2)
                     {
                         if (cons > -1)
                         {
                             ReportHtmlTest2 = ReportHtmlTest2 + cons.ToString() + ",";  
+                        }
+                        else
+                        {
+                            ReportHtmlTest2 = ReportHtmlTest2 + "null,";
                         }
                                                                            
                     }
@@ -198,11 +202,11 @@ namespace quadetor.ViewModels
                 // empty rather than stale.
                 FactPaieList.Clear();
                
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", App.Token);
-                HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "impayes?NUM_CONTRAT=" + App.NUM_CONTRAT);
+                using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "impayes?NUM_CONTRAT=" + App.NUM_CONTRAT);
                        
                         if (response.IsSuccessStatusCode)
                         {

@@ -42,8 +42,10 @@ namespace quadetor.ViewModels
                     Items.Add(item);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Acr.UserDialogs.UserDialogs.Instance.Alert("Oups une erreur s'est produite. veuillez réessayer plus tard !");
+                ((App)Application.Current).TrackError(ex);
             }
             finally
             {

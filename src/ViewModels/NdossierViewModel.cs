@@ -61,10 +61,10 @@ namespace quadetor.ViewModels
             ResultatEstimation_IsVisible = false;
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "dossier?NUM_DOSSIER=" + NUM_DOSSIER);
+                using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "dossier?NUM_DOSSIER=" + NUM_DOSSIER);
                 response.EnsureSuccessStatusCode();
 
                 JObject o = JsonConvert.DeserializeObject<dynamic>(await response.Content.ReadAsStringAsync());

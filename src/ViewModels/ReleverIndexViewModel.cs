@@ -100,7 +100,8 @@ namespace quadetor.ViewModels
         public string IndexAEntry { get; set; }
         public string LblConso { get; set; }
         public string MsgErreur { get; set; }
-        public bool StackLayoutVisible { get; set; }
+        bool _StackLayoutVisible;
+        public bool StackLayoutVisible { get { return _StackLayoutVisible; } set { _StackLayoutVisible = value; OnPropertyChanged("StackLayoutVisible"); } }
         public string LblMontant { get; set; }
 
         public Facture factures { get; set; }
@@ -143,7 +144,7 @@ namespace quadetor.ViewModels
         public ReleverIndexViewModel()
         {
 
-            Title = "Estimer Conso  - Contrat N° " + contrat?.NUM_CONTRAT;
+            Title = "Estimer Conso  - Contrat N° " + App.NUM_CONTRAT;
 
             LancerSimulationCommand = new Command(async () => await LancerSimulation());
             FactPaieList = new ObservableCollection<Facture>();
@@ -183,7 +184,7 @@ namespace quadetor.ViewModels
         /// </summary>
         public ReleverIndexViewModel(Releve item)
         {
-            Title = "Estimer Conso  - Contrat N° " + contrat?.NUM_CONTRAT;
+            Title = "Estimer Conso  - Contrat N° " + App.NUM_CONTRAT;
             try
             {
                 LancerSimulationCommand = new Command(async () => await LancerSimulation());
@@ -388,7 +389,7 @@ namespace quadetor.ViewModels
                 IsBusy = true;
                 try
                 {
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     // App.Token is sent as the whole Authorization header value, with no scheme
@@ -396,7 +397,7 @@ namespace quadetor.ViewModels
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
                     // The server does the index check. The result comes back under Data, one entry
                     // per check.
-                    var response = await client.GetAsync(Constants.BaseApiAddress + "estimation?NUM_CONTRAT=" + App.NUM_CONTRAT + "&COMPTEUR=" + App.CODE_CPTEUR+"&INDEX="+IndexAEntry);
+                    using var response = await client.GetAsync(Constants.BaseApiAddress + "estimation?NUM_CONTRAT=" + App.NUM_CONTRAT + "&COMPTEUR=" + App.CODE_CPTEUR+"&INDEX="+IndexAEntry);
 
                     if (response.IsSuccessStatusCode)
                     {

@@ -52,7 +52,8 @@ namespace quadetor.ViewModels
 
         public string MsgErreur { get; set; }
 
-        public bool StackLayoutVisible { get; set; }
+        bool _StackLayoutVisible;
+        public bool StackLayoutVisible { get { return _StackLayoutVisible; } set { _StackLayoutVisible = value; OnPropertyChanged("StackLayoutVisible"); } }
 
         public string LblMontant { get; set; }
 
@@ -92,10 +93,6 @@ namespace quadetor.ViewModels
 
         private readonly ApiServices _apiServices;
 
-        /// <summary>
-        /// The setter raises the change under the field name "photoImageSource", so a binding on
-        /// PhotoImageSource is not told when the whole Image is replaced.
-        /// </summary>
         public Xamarin.Forms.Image PhotoImageSource
         {
             get
@@ -105,7 +102,7 @@ namespace quadetor.ViewModels
             set
             {
                 photoImageSource = value;
-                OnPropertyChanged("photoImageSource");
+                OnPropertyChanged("PhotoImageSource");
             }
         }
 
@@ -185,13 +182,13 @@ namespace quadetor.ViewModels
                 IsBusy = true;
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
                     // The index is appended to the query string as typed, without URL encoding, so
                     // spaces or '&' in IndexA change the query.
-                    HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "estimation?NUM_CONTRAT=" + App.NUM_CONTRAT.ToString() + "&COMPTEUR=" + App.CODE_CPTEUR + "&INDEX=" + IndexA);
+                    using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "estimation?NUM_CONTRAT=" + App.NUM_CONTRAT.ToString() + "&COMPTEUR=" + App.CODE_CPTEUR + "&INDEX=" + IndexA);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -238,13 +235,13 @@ namespace quadetor.ViewModels
                         StackLayoutVisible = true;
                         return;
                     }
-                    // A non-success status hides the result panel silently. StackLayoutVisible
-                    // raises no notification, so the view only picks it up on the next rebind.
+                    // A non-success status hides the result panel silently.
                     StackLayoutVisible = false;
                     return;
                 }
                 catch (Exception ex)
                 {
+                    dialogs.Alert(ex.Message);
                     StackLayoutVisible = false;
                     ResultatEstimation_IsVisible = false;
                     var properties = new Dictionary<string, string> { { "Devise", DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() }, { "Contrat", App.NUM_CONTRAT.ToString() } };
@@ -322,12 +319,12 @@ namespace quadetor.ViewModels
                     using (Stream stream = photoFile.GetStream())
                         stream.CopyTo(photo);
 
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
                     var body = new StringContent(JsonConvert.SerializeObject(new { NUM_CONTRAT = App.NUM_CONTRAT, INDEX = IndexA, PHOTO = photo.ToArray() }), Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = await client.PostAsync(Constants.BaseApiAddress + "releve", body);
+                    using HttpResponseMessage response = await client.PostAsync(Constants.BaseApiAddress + "releve", body);
 
                     if (response.IsSuccessStatusCode)
                     {

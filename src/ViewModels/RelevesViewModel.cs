@@ -104,11 +104,11 @@ namespace quadetor.ViewModels
                 // The list is cleared before the request, so a failed or non-success call leaves
                 // the screen empty rather than showing the old readings.
                 FactPaieList.Clear();
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", App.Token);
-                HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "view_releves?NUM_CONTRAT=" + App.NUM_CONTRAT);
+                using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "view_releves?NUM_CONTRAT=" + App.NUM_CONTRAT);
                 if (response.IsSuccessStatusCode)
                 {
                     string resultats = await response.Content.ReadAsStringAsync();
@@ -170,7 +170,7 @@ namespace quadetor.ViewModels
                                 Z.STATUT_RELEVE = "EN_ETUDE";
                                 Z.IMAGE = "old_meter.png";
                                 Z.IMAGE2 = "hourglass.png";
-                                Z.COULEUR = "#FFFFF";
+                                Z.COULEUR = "#FFFFFF";
                                 Z.LabelMontant = false;
                                 break;
                             case 991:
@@ -223,7 +223,7 @@ namespace quadetor.ViewModels
                                     Z.STATUT_RELEVE = "ENCOURS";
                                     Z.IMAGE = "old_meter.png";
                                     Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFF";
+                                    Z.COULEUR = "#FFFFFF";
                                     Z.LabelMontant = false;
                                     if (i == 1)
                                     {
@@ -240,7 +240,7 @@ namespace quadetor.ViewModels
                                     Z.STATUT_RELEVE = "FACTURATION_ENCOURS";
                                     Z.IMAGE = "old_meter.png";
                                     Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFF";
+                                    Z.COULEUR = "#FFFFFF";
                                     Z.LabelMontant = false;
                                 }
                                 else if ((item.CONSOMMATION == 0) & (item.DATE_RELEVE != "") & (item.FACTURE_FAITE == "O"))
@@ -289,7 +289,7 @@ namespace quadetor.ViewModels
                                     Z.STATUT_RELEVE = "FACTURATION_ENCOURS";
                                     Z.IMAGE = "old_meter.png";
                                     Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFF";
+                                    Z.COULEUR = "#FFFFFF";
                                     Z.LabelMontant = false;
                                 }
                                 else

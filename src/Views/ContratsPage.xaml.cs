@@ -72,8 +72,9 @@ namespace quadetor.Views {
                 };
 
                 // Errors are reported to crash tracking with device details and the current
-                // contract, and are not shown to the user.
+                // contract, and the user is told.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, attributionsError);
+                await instance.AlertAsync("Oups une erreur s'est produite. veuillez réessayer plus tard !");
             }
             finally {
                 

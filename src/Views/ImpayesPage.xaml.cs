@@ -58,11 +58,11 @@ namespace quadetor.Views
                     if (recu == null)
                         return;
 
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
-                    test = (await client.GetAsync(Constants.BaseApiAddress + "facturespdf" + "?NUM_FACT=" + recu.TRID.ToString() + "&SOURCE=“{QuadeTor," + DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() + @"}")).IsSuccessStatusCode;
+                    test = (await client.GetAsync(Constants.BaseApiAddress + "facturespdf" + "?NUM_FACT=" + recu.TRID.ToString() + "&SOURCE=" + Uri.EscapeDataString("“{QuadeTor," + DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() + @"}"))).IsSuccessStatusCode;
                 }
 
                 if (test && NetworkCheck.IsInternet())
@@ -90,12 +90,13 @@ namespace quadetor.Views
             base.OnAppearing();
 
             if (App.NUM_CONTRAT == 0)
+            {
                 await RootPage.NavigateFromMenu(3);
+                return;
+            }
 
             if (viewModel.FactPaieList.Count == 0)
                 viewModel.LoadFactPaieCommand.Execute(null);
-
-            BindingContext = viewModel = new ImpayesViewModel();
         }
     }
 

@@ -64,23 +64,22 @@ namespace quadetor.Views
                     if (fact == null)
                         return;
 
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(
                     new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
 
                     // SOURCE carries the app name and device details, comma-separated inside
-                    // braces. They are concatenated without URL encoding, so spaces or '&' in the
-                    // device name pass through raw.
+                    // braces, URL-encoded as one value.
                     var FileUrl = Constants.BaseApiAddress + "facturespdf?"
                                            + "NUM_FACT=" + fact.TRID.ToString()
-                                           + "&SOURCE=“{QuadeTor,"
+                                           + "&SOURCE=" + Uri.EscapeDataString("“{QuadeTor,"
                                            + Xamarin.Essentials.DeviceInfo.Name.ToString() + ","
                                             + Xamarin.Essentials.DeviceInfo.Platform.ToString() + ","
                                             + Xamarin.Essentials.DeviceInfo.VersionString.ToString() + ","
                                             + Xamarin.Essentials.DeviceInfo.Manufacturer.ToString() + ","
-                                            + Xamarin.Essentials.DeviceInfo.Model.ToString() + "}";
+                                            + Xamarin.Essentials.DeviceInfo.Model.ToString() + "}");
 
 
                     // Only the success status is kept; the response body is never read. A failed
@@ -103,9 +102,7 @@ namespace quadetor.Views
             }
             catch (Exception ex)
             {
-                // TimeSpan(1) is one tick, i.e. 100 nanoseconds, so this toast's duration is
-                // effectively zero.
-                UserDialogs.Instance.Toast(ex.Message, new TimeSpan(Convert.ToInt64(1)));
+                UserDialogs.Instance.Toast(ex.Message);
                 // These properties are attached to the crash report so failures can be grouped by
                 // device and contract.
                 Dictionary<string, string> deviceProperties = new Dictionary<string, string>

@@ -61,6 +61,7 @@ namespace quadetor.Views
             if (App.NUM_CONTRAT==0)
             {
                 await RootPage.NavigateFromMenu(3);
+                return;
             }
             // Loads only when the list is empty, so coming back from a reading's detail page keeps
             // the current list instead of fetching it again.

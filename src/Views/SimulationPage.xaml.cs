@@ -30,11 +30,6 @@ namespace quadetor.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            // Each appearance replaces the view model, so the entered index and last result are
-            // discarded on return to the page, and any view model passed to the constructor is
-            // lost.
-            BindingContext = viewModel = new ReleverPhotoViewModel();
         }
     }
 }

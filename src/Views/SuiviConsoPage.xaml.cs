@@ -36,7 +36,6 @@ namespace quadetor.Views
             {
                 viewModel.LoadFactPaieCommand.Execute(null);
             }
-            BindingContext = viewModel = new ImpayesViewModel();
         }
 
         protected override void OnDisappearing()

@@ -1,9 +1,9 @@
 namespace quadetor.Models
 {
     /// <summary>
-    /// The side menu's ids; MainPage.NavigateFromMenu keeps one page per id. HomeTabbed is page 0,
-    /// Contrats is 3 (the pages that need a contract call NavigateFromMenu(3)) and MenuPage signs out
-    /// on 9.
+    /// The side menu's ids; MainPage.NavigateFromMenu keeps one page per id. HomeTabbed is the first
+    /// page, the pages that need a contract send the user to Contrats, and MenuPage signs out on
+    /// Deconnexion.
     /// </summary>
     public enum MenuItemType
     {

@@ -85,7 +85,7 @@ namespace quadetor.Views
 
             if (App.NUM_CONTRAT == 0)
             {
-                await RootPage.NavigateFromMenu(3);
+                await RootPage.NavigateFromMenu((int)MenuItemType.Contrats);
                 return;
             }
 

@@ -22,10 +22,10 @@ namespace quadetor.Views
 
 			MasterBehavior = MasterBehavior.SplitOnPortrait;
 
-			MenuPages.Add(0, new NavigationPage(new HomeTabbedPage()));
+			MenuPages.Add((int)MenuItemType.HomeTabbed, new NavigationPage(new HomeTabbedPage()));
 			
 			// Replaces the empty NavigationPage declared as Detail in the XAML.
-			Detail = MenuPages[0];
+			Detail = MenuPages[(int)MenuItemType.HomeTabbed];
 
 			IsPresented = false;
         }

@@ -38,8 +38,8 @@ namespace quadetor.Views
                     return;
 
                 var id = (int)((HomeMenuItem)e.SelectedItem).Id;
-                // Id 9 signs out locally instead of going through NavigateFromMenu.
-                if(id == 9)
+                // Deconnexion signs out locally instead of going through NavigateFromMenu.
+                if(id == (int)MenuItemType.Deconnexion)
                 {
                     // Clear the in-memory session first, then the stored copy, so neither is left
                     // holding the old client.

@@ -60,7 +60,7 @@ namespace quadetor.Views
             base.OnAppearing();
             if (App.NUM_CONTRAT==0)
             {
-                await RootPage.NavigateFromMenu(3);
+                await RootPage.NavigateFromMenu((int)MenuItemType.Contrats);
                 return;
             }
             // Loads only when the list is empty, so coming back from a reading's detail page keeps

@@ -31,7 +31,7 @@ namespace quadetor.ViewModels
 
 
 		IUserDialogs dialogs = UserDialogs.Instance;
-        bool _personelCustomer_IsVisible;
+        bool _ResultatEstimation_IsVisible;
         bool _InfoIsVisible;
         bool _ImageReleveInfoIsVisible;
         bool _SendAutoReleveInfoIsVisible;
@@ -126,14 +126,13 @@ namespace quadetor.ViewModels
             }
         }
         /// <summary>
-        /// Shares its backing field _personelCustomer_IsVisible with no other property. It is
-        /// cleared when the estimation request throws.
+        /// Cleared when the estimation request throws.
         /// </summary>
         public bool ResultatEstimation_IsVisible
         {
-            get => _personelCustomer_IsVisible; set
+            get => _ResultatEstimation_IsVisible; set
             {
-                _personelCustomer_IsVisible = value;
+                _ResultatEstimation_IsVisible = value;
                 OnPropertyChanged("ResultatEstimation_IsVisible");
             }
         }

@@ -65,12 +65,8 @@ namespace quadetor.ViewModels
         public ICommand LancerSimulationCommand { get; set; }
         public ICommand CmdPhotoClick { get; set; }
         public ICommand EnvoyerCommand { get; set; }
-        bool _personelCustomer_IsVisible;
-        /// <summary>
-        /// The backing field name differs from the property name; the change notification uses the
-        /// property name, which is what bindings listen for.
-        /// </summary>
-        public bool ResultatEstimation_IsVisible { get { return _personelCustomer_IsVisible; } set { _personelCustomer_IsVisible = value; OnPropertyChanged("ResultatEstimation_IsVisible"); } }
+        bool _ResultatEstimation_IsVisible;
+        public bool ResultatEstimation_IsVisible { get { return _ResultatEstimation_IsVisible; } set { _ResultatEstimation_IsVisible = value; OnPropertyChanged("ResultatEstimation_IsVisible"); } }
 
         bool _BtnIndexVisible;
         public bool BtnIndexVisible { get { return _BtnIndexVisible; } set { _BtnIndexVisible = value; OnPropertyChanged("BtnIndexVisible"); } }

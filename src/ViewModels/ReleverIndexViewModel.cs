@@ -358,7 +358,7 @@ namespace quadetor.ViewModels
                             SendAutoReleveInfoIsVisible = false;
                             SourceImageInfo = "success.png";
                             OnPropertyChanged("SourceImageInfo");
-                            MessageTitle = "Relève du compteur facturée"; ;
+                            MessageTitle = "Relève du compteur facturée";
                             OnPropertyChanged("MessageTitle");
                             if (Relevelocal.TMP_RELV_STATUT == 991)
                             {
@@ -425,7 +425,6 @@ namespace quadetor.ViewModels
                                 App.IndexA = IndexAEntry;
                                  
 
-                                ReleverPhotoPage releverIndexIndexPhotoPage = new ReleverPhotoPage();
                                 await Application.Current.MainPage.Navigation.PushModalAsync(new ReleverPhotoPage(new ReleverPhotoViewModel(Relevelocal, IndexAEntry)));
 
                             }

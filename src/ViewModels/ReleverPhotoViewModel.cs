@@ -210,7 +210,6 @@ namespace quadetor.ViewModels
                                 BtnIndexVisible = false;
                                 BtnphotoImageSource = true;
                                 BtnIndexIsEnabled = false;
-                                IndexA = IndexA;
                                 LblConso = item.CONSOMMATION.ToString();
                                 OnPropertyChanged("LblConso");
                                 LblMontant = item.MONTANT.ToString();

@@ -118,15 +118,13 @@ namespace quadetor.ViewModels
                     // i is 1-based and follows the order the server returns. Every "i == 1" test
                     // below assumes the first row is the current period.
                     int i = 0;
-                    Releve Z = null;
                     foreach (var item in result)
                     {
                         i++;
-                        Z = null;
                         // The defaults describe a reading still in progress. Every branch below
                         // replaces some of them; DATE_RELEVE keeps the placeholder text only if no
                         // branch sets it.
-                        Z = new Releve()
+                        Releve Z = new Releve()
                         {
                             ORDRE = i,
                             STATUT = "Relève en cours",

@@ -72,21 +72,20 @@ namespace quadetor.ViewModels
                     int Idclient = Convert.ToInt32(Application.Current.Properties["IdClient "].ToString());
                     string Token = Application.Current.Properties["Token "].ToString();
                     ContratsList.Clear();
-                    using HttpClient tk = new HttpClient();
-                    tk.DefaultRequestHeaders.Accept.Clear();
-                    tk.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    using HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Accept.Clear();
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     // The token is sent as-is in the Authorization header, with no scheme prefix.
-                    tk.DefaultRequestHeaders.Add("Authorization", Token);
-                    using HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + Idclient);
-                    if (msh.IsSuccessStatusCode)
+                    client.DefaultRequestHeaders.Add("Authorization", Token);
+                    using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + Idclient);
+                    if (response.IsSuccessStatusCode)
                     {
 
-                        string con = await msh.Content.ReadAsStringAsync();
-                            dynamic mi = JsonConvert.DeserializeObject(con.ToString());
-                            JObject pro = mi;
+                        string content = await response.Content.ReadAsStringAsync();
+                            JObject json = JsonConvert.DeserializeObject<dynamic>(content);
                             // The response must be an object with a "Data" array; any other shape
                             // throws into the catch block.
-                            List<Contrats> schc = (pro["Data"]).ToObject<List<Contrats>>();
+                            List<Contrats> contrats = json["Data"].ToObject<List<Contrats>>();
                         
                         
 
@@ -94,13 +93,13 @@ namespace quadetor.ViewModels
 
                         // With exactly one contract the list is skipped and the home page opens
                         // straight after the details and message load.
-                        if (schc.Count == 1)
+                        if (contrats.Count == 1)
                         {
                             // Connectivity is checked again because the two further calls need the
                             // network.
                             if (NetworkCheck.IsInternet())
                             {
-                                Contrats o = schc[0];
+                                Contrats o = contrats[0];
                                 await _apiServices.GetContratsAsync(Idclient, o.NUM_CONTRAT, Token);
                                 App.MsgHtml = await _apiServices.GetMsgView();
                                 ((App)Application.Current).PresentPageMain();// Je me presente a la page accueil  
@@ -113,10 +112,10 @@ namespace quadetor.ViewModels
                                 OnPropertyChanged("NotDataPageMsg");
                             }
                         }
-                        else if (schc.Count > 1)
+                        else if (contrats.Count > 1)
                         {
                             
-                            foreach (var item in schc)
+                            foreach (var item in contrats)
                             {
 
                                 // POSITION 12 marks the latest contract, which gets the search

@@ -61,28 +61,27 @@ namespace quadetor.ViewModels
 
 
                 ContratsList.Clear();
-                using HttpClient tk = new HttpClient();
-                tk.DefaultRequestHeaders.Accept.Clear();
-                tk.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                using HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Accept.Clear();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 // Uses App.Token rather than the stored property, so it depends on the in-memory
                 // session being set.
-                tk.DefaultRequestHeaders.Add("Authorization", App.Token);
-                using HttpResponseMessage msh = await tk.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + App.IdClient);
-                if (msh.IsSuccessStatusCode)
+                client.DefaultRequestHeaders.Add("Authorization", App.Token);
+                using HttpResponseMessage response = await client.GetAsync(Constants.BaseApiAddress + "contrats?ID_CLIENT=" + App.IdClient);
+                if (response.IsSuccessStatusCode)
                 {
 
-                    string con = await msh.Content.ReadAsStringAsync();
-                    dynamic mi = JsonConvert.DeserializeObject(con.ToString());
-                    JObject pro = mi;
+                    string content = await response.Content.ReadAsStringAsync();
+                    JObject json = JsonConvert.DeserializeObject<dynamic>(content);
                     // Same response shape as the contracts page: an object holding a "Data" array.
-                    List<Contrats> schc = (pro["Data"]).ToObject<List<Contrats>>();
+                    List<Contrats> contrats = json["Data"].ToObject<List<Contrats>>();
 
 
 
                     ContratsList.Clear();
 
 
-                        foreach (var item in schc)
+                        foreach (var item in contrats)
                         {
 
                             

@@ -212,39 +212,38 @@ namespace quadetor.ViewModels
                         {
                             string content = await response.Content.ReadAsStringAsync();
 
-                            JObject val;
-                            val = JsonConvert.DeserializeObject<dynamic>(content);
+                            JObject json = JsonConvert.DeserializeObject<dynamic>(content);
                           
                             // Expects the body to be an object with a "Data" array of Facture
                             // items.
-                            List<Facture> ess = val.Value<JArray>("Data").ToObject<List<Facture>>();
+                            List<Facture> mouvements = json.Value<JArray>("Data").ToObject<List<Facture>>();
 
                             FactPaieList.Clear();
 
-                            foreach (Facture Mf in ess)
+                            foreach (Facture mouvement in mouvements)
                             {
                                 // Periodic energy invoices show their DEBIT.
-                                if (Mf.LIBELLE_TYPE_MVT == "FACTURE ENERGIE PERIODIQUE")
+                                if (mouvement.LIBELLE_TYPE_MVT == "FACTURE ENERGIE PERIODIQUE")
                                 {
                                     FactPaieList.Add(new Facture
                                     {
-                                        TRID = Mf.TRID,
-                                        LIBELLE_TYPE_MVT = Mf.LIBELLE_TYPE_MVT,
-                                        TRDATE = "Emis le " + Mf.TRDATE,
-                                        NUM_CONTRAT = Mf.NUM_CONTRAT,
-                                        DEBIT = Mf.DEBIT,
+                                        TRID = mouvement.TRID,
+                                        LIBELLE_TYPE_MVT = mouvement.LIBELLE_TYPE_MVT,
+                                        TRDATE = "Emis le " + mouvement.TRDATE,
+                                        NUM_CONTRAT = mouvement.NUM_CONTRAT,
+                                        DEBIT = mouvement.DEBIT,
                                         IMAGE = "facture_welnetor.png"
                                     });
                                 }
-                                else if (Mf.LIBELLE_TYPE_MVT == "ENCAISSEMENT")
+                                else if (mouvement.LIBELLE_TYPE_MVT == "ENCAISSEMENT")
                                 {
                                     FactPaieList.Add(new Facture
                                     {
-                                        TRID = Mf.TRID,
-                                        LIBELLE_TYPE_MVT = Mf.LIBELLE_TYPE_MVT,
-                                        TRDATE = "Encaissé le " + Mf.TRDATE,
-                                        NUM_CONTRAT = Mf.NUM_CONTRAT,
-                                        DEBIT = Mf.CREDIT,
+                                        TRID = mouvement.TRID,
+                                        LIBELLE_TYPE_MVT = mouvement.LIBELLE_TYPE_MVT,
+                                        TRDATE = "Encaissé le " + mouvement.TRDATE,
+                                        NUM_CONTRAT = mouvement.NUM_CONTRAT,
+                                        DEBIT = mouvement.CREDIT,
                                         IMAGE = "encaissement.png"
                                     });
                                 }
@@ -252,11 +251,11 @@ namespace quadetor.ViewModels
                                 {
                                     FactPaieList.Add(new Facture
                                     {
-                                        TRID = Mf.TRID,
-                                        LIBELLE_TYPE_MVT = Mf.LIBELLE_TYPE_MVT,
-                                        TRDATE = "Date " + Mf.TRDATE,
-                                        NUM_CONTRAT = Mf.NUM_CONTRAT,
-                                        DEBIT = (Mf.DEBIT - Mf.CREDIT),
+                                        TRID = mouvement.TRID,
+                                        LIBELLE_TYPE_MVT = mouvement.LIBELLE_TYPE_MVT,
+                                        TRDATE = "Date " + mouvement.TRDATE,
+                                        NUM_CONTRAT = mouvement.NUM_CONTRAT,
+                                        DEBIT = (mouvement.DEBIT - mouvement.CREDIT),
                                         IMAGE = "facture_welnetor.png"
                                         }
                                     );

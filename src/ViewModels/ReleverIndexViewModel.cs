@@ -407,11 +407,11 @@ namespace quadetor.ViewModels
                         // a null MESSAGE on the Equals call below, throws and ends up in the catch
                         // as an alert.
                         dynamic data = JsonConvert.DeserializeObject<dynamic>(contentResult);
-                        List<Estimation> _estimation = data.Data.ToObject<List<Estimation>>();
+                        List<Estimation> estimations = data.Data.ToObject<List<Estimation>>();
                         FactPaieList.Clear();
                         // An empty list shows no error and opens no page, yet StackLayoutVisible
                         // still turns true. Each accepted entry pushes its own photo page.
-                        foreach (var item in _estimation)
+                        foreach (var item in estimations)
                         {
                             // An empty MESSAGE means the index was accepted. Any other text is the
                             // server's reason for refusing it and is shown as is.

@@ -124,7 +124,7 @@ namespace quadetor.ViewModels
                         // The defaults describe a reading still in progress. Every branch below
                         // replaces some of them; DATE_RELEVE keeps the placeholder text only if no
                         // branch sets it.
-                        Releve Z = new Releve()
+                        Releve row = new Releve()
                         {
                             ORDRE = i,
                             STATUT = "Relève en cours",
@@ -163,50 +163,50 @@ namespace quadetor.ViewModels
                         {
                             case 990:
                                 System.Console.WriteLine("IndexEnvoye");
-                                Z.STATUT = "Demande en étude (en cours)";
-                                Z.DATE_RELEVE = item.DATE_RELEVE;
-                                Z.STATUT_RELEVE = "EN_ETUDE";
-                                Z.IMAGE = "old_meter.png";
-                                Z.IMAGE2 = "hourglass.png";
-                                Z.COULEUR = "#FFFFFF";
-                                Z.LabelMontant = false;
+                                row.STATUT = "Demande en étude (en cours)";
+                                row.DATE_RELEVE = item.DATE_RELEVE;
+                                row.STATUT_RELEVE = "EN_ETUDE";
+                                row.IMAGE = "old_meter.png";
+                                row.IMAGE2 = "hourglass.png";
+                                row.COULEUR = "#FFFFFF";
+                                row.LabelMontant = false;
                                 break;
                             case 991:
                                 System.Console.WriteLine("IndexAccepte");
-                                Z.STATUT = "Relève facturé avec succès";
-                                Z.DATE_RELEVE = item.DATE_RELEVE;
-                                Z.STATUT_RELEVE = "ACCEPTE";
-                                Z.IMAGE = "old_meter.png";
-                                Z.IMAGE2 = "success.png";
-                                Z.COULEUR = "#e7ffec";
+                                row.STATUT = "Relève facturé avec succès";
+                                row.DATE_RELEVE = item.DATE_RELEVE;
+                                row.STATUT_RELEVE = "ACCEPTE";
+                                row.IMAGE = "old_meter.png";
+                                row.IMAGE2 = "success.png";
+                                row.COULEUR = "#e7ffec";
                                 // On an accepted reading, the amount is shown only when
                                 // FACTURE_FAITE is exactly "O".
                                 if (item.FACTURE_FAITE == "O")
                                 {
-                                    Z.LabelMontant = true;
+                                    row.LabelMontant = true;
                                 }
                                 else
                                 {
-                                    Z.LabelMontant = false;
+                                    row.LabelMontant = false;
                                 }
                                 break;
                             case 992:
                                 System.Console.WriteLine("IndexRejete");
-                                Z.STATUT = "Demande rejeté";
-                                Z.DATE_RELEVE = item.DATE_RELEVE;
-                                Z.STATUT_RELEVE = "REJETE";
-                                Z.IMAGE = "old_meter.png";
-                                Z.IMAGE2 = "message.png";
-                                Z.COULEUR = "#FFCFAA";
-                                Z.LabelMontant = false;
+                                row.STATUT = "Demande rejeté";
+                                row.DATE_RELEVE = item.DATE_RELEVE;
+                                row.STATUT_RELEVE = "REJETE";
+                                row.IMAGE = "old_meter.png";
+                                row.IMAGE2 = "message.png";
+                                row.COULEUR = "#FFCFAA";
+                                row.LabelMontant = false;
                                 // When the latest reading was rejected, the row asks for a new
                                 // index and a local notification fires. This happens on every
                                 // load, so reloading notifies again.
                                 if (i == 1)
                                 {
-                                    Z.STATUT_RELEVE = "ATTENTE";
-                                    Z.STATUT = "Transmettre l'index compteur";
-                                    Z.IMAGE2 = "clickhere.png";
+                                    row.STATUT_RELEVE = "ATTENTE";
+                                    row.STATUT = "Transmettre l'index compteur";
+                                    row.IMAGE2 = "clickhere.png";
                                     CrossLocalNotifications.Current.Show("Cher(e) " + App.NomClient, "relever votre compteur WELNETOR", 0);
                                 }
                                 break;
@@ -216,93 +216,93 @@ namespace quadetor.ViewModels
                                 // those rows drop to the later branches.
                                 if ((item.INDEX_A == 0) & (item.CONSOMMATION == 0) & (item.DATE_RELEVE == "") & (item.FACTURE_FAITE != "O"))
                                 {
-                                    Z.STATUT = "Relève en cours !";
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.STATUT_RELEVE = "ENCOURS";
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFFF";
-                                    Z.LabelMontant = false;
+                                    row.STATUT = "Relève en cours !";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.STATUT_RELEVE = "ENCOURS";
+                                    row.IMAGE = "old_meter.png";
+                                    row.IMAGE2 = "hourglass.png";
+                                    row.COULEUR = "#FFFFFF";
+                                    row.LabelMontant = false;
                                     if (i == 1)
                                     {
-                                        Z.STATUT_RELEVE = "ENCOURS";
-                                        Z.STATUT = "Transmettre l'index compteur";
-                                        Z.IMAGE2 = "clickhere.png";
+                                        row.STATUT_RELEVE = "ENCOURS";
+                                        row.STATUT = "Transmettre l'index compteur";
+                                        row.IMAGE2 = "clickhere.png";
                                         CrossLocalNotifications.Current.Show("Cher(e) " + App.NomClient, "relever votre compteur WELNETOR, c'est votre période !", 0);
                                     }
                                 }
                                 else if (((item.INDEX_A > 0) & (item.CONSOMMATION == 0)) & (item.DATE_RELEVE != "") & (item.FACTURE_FAITE == "N"))
                                 {
-                                    Z.STATUT = "Facturation en cours";
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.STATUT_RELEVE = "FACTURATION_ENCOURS";
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFFF";
-                                    Z.LabelMontant = false;
+                                    row.STATUT = "Facturation en cours";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.STATUT_RELEVE = "FACTURATION_ENCOURS";
+                                    row.IMAGE = "old_meter.png";
+                                    row.IMAGE2 = "hourglass.png";
+                                    row.COULEUR = "#FFFFFF";
+                                    row.LabelMontant = false;
                                 }
                                 else if ((item.CONSOMMATION == 0) & (item.DATE_RELEVE != "") & (item.FACTURE_FAITE == "O"))
                                 {
                                     // STATUT and LabelMontant keep their defaults unless one of
                                     // the inner branches sets them.
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.STATUT_RELEVE = "FACTURE_SANS_CONSO";
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.COULEUR = "white";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.STATUT_RELEVE = "FACTURE_SANS_CONSO";
+                                    row.IMAGE = "old_meter.png";
+                                    row.COULEUR = "white";
                                     if (i == 1)
                                     {
-                                        Z.STATUT_RELEVE = "ATTENTE";
-                                        Z.STATUT = "Transmettre l'index compteur";
-                                        Z.IMAGE2 = "clickhere.png";
+                                        row.STATUT_RELEVE = "ATTENTE";
+                                        row.STATUT = "Transmettre l'index compteur";
+                                        row.IMAGE2 = "clickhere.png";
                                         CrossLocalNotifications.Current.Show("Cher(e) " + App.NomClient, "relever votre compteur WELNETOR", 0);
                                     }
                                     else if (item.MONTANT > 0)
                                     {
-                                        Z.STATUT = "Terminé";
-                                        Z.IMAGE2 = "facture_welnetor.png";
-                                        Z.LabelMontant = true;
+                                        row.STATUT = "Terminé";
+                                        row.IMAGE2 = "facture_welnetor.png";
+                                        row.LabelMontant = true;
 
                                     }
                                     else
                                     {
-                                        Z.STATUT = "Facturé 0 DJF";
-                                        Z.IMAGE2 = "excla.png";
+                                        row.STATUT = "Facturé 0 DJF";
+                                        row.IMAGE2 = "excla.png";
                                     }
                                 }
 
                                 else if ((item.INDEX_A > 0) & (item.CONSOMMATION > 0) & (item.DATE_RELEVE != "") & (item.FACTURE_FAITE == "O"))
                                 {
-                                    Z.STATUT = "Cette relève est facturé";
-                                    Z.STATUT_RELEVE = "FACTURE_AVEC_CONSO";
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.IMAGE2 = "facture_welnetor.png";
-                                    Z.COULEUR = "#e7ffec";
-                                    Z.LabelMontant = true;
+                                    row.STATUT = "Cette relève est facturé";
+                                    row.STATUT_RELEVE = "FACTURE_AVEC_CONSO";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.IMAGE = "old_meter.png";
+                                    row.IMAGE2 = "facture_welnetor.png";
+                                    row.COULEUR = "#e7ffec";
+                                    row.LabelMontant = true;
                                 }
                                 else if ((item.INDEX_A > 0) & (item.CONSOMMATION > 0) & (item.DATE_RELEVE != "") & (item.FACTURE_FAITE == "N"))
                                 {
-                                    Z.STATUT = "Facturation en cours";
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.STATUT_RELEVE = "FACTURATION_ENCOURS";
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.IMAGE2 = "hourglass.png";
-                                    Z.COULEUR = "#FFFFFF";
-                                    Z.LabelMontant = false;
+                                    row.STATUT = "Facturation en cours";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.STATUT_RELEVE = "FACTURATION_ENCOURS";
+                                    row.IMAGE = "old_meter.png";
+                                    row.IMAGE2 = "hourglass.png";
+                                    row.COULEUR = "#FFFFFF";
+                                    row.LabelMontant = false;
                                 }
                                 else
                                 {
-                                    Z.STATUT = "...";
-                                    Z.STATUT_RELEVE = "RELEVE";
-                                    Z.DATE_RELEVE = item.DATE_RELEVE;
-                                    Z.IMAGE = "old_meter.png";
-                                    Z.IMAGE2 = "excla.png";
-                                    Z.COULEUR = "#e7ffec";
-                                    Z.LabelMontant = false;
+                                    row.STATUT = "...";
+                                    row.STATUT_RELEVE = "RELEVE";
+                                    row.DATE_RELEVE = item.DATE_RELEVE;
+                                    row.IMAGE = "old_meter.png";
+                                    row.IMAGE2 = "excla.png";
+                                    row.COULEUR = "#e7ffec";
+                                    row.LabelMontant = false;
                                 }
                                 break;
                         }
-                        FactPaieList.Add(Z);
+                        FactPaieList.Add(row);
                     }
                 }
 

@@ -44,7 +44,7 @@ namespace quadetor.Views
             try
             {
                 var recu = args.SelectedItem as Facture;
-                bool test = false;
+                bool fichier = false;
 
                 using (UserDialogs.Instance.Loading("Téléchargement en cours...", null, null, true))
                 {
@@ -56,10 +56,10 @@ namespace quadetor.Views
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", App.Token);
-                    test = (await client.GetAsync(Constants.BaseApiAddress + "facturespdf" + "?NUM_FACT=" + recu.TRID.ToString() + "&SOURCE=" + Uri.EscapeDataString("“{QuadeTor," + DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() + @"}"))).IsSuccessStatusCode;
+                    fichier = (await client.GetAsync(Constants.BaseApiAddress + "facturespdf" + "?NUM_FACT=" + recu.TRID.ToString() + "&SOURCE=" + Uri.EscapeDataString("“{QuadeTor," + DeviceInfo.Name.ToString() + "," + DeviceInfo.Platform.ToString() + "," + DeviceInfo.VersionString.ToString() + "," + DeviceInfo.Manufacturer.ToString() + "," + DeviceInfo.Model.ToString() + @"}"))).IsSuccessStatusCode;
                 }
 
-                if (test && NetworkCheck.IsInternet())
+                if (fichier && NetworkCheck.IsInternet())
                     Device.OpenUri(new Uri("https://www.billing.example/tmp_files/" + recu.TRID.ToString() + ".pdf"));
                 else
                     UserDialogs.Instance.Toast("Impossible d'imprimer ce document !");

@@ -5,10 +5,10 @@ namespace quadetor.Views {
     using Xamarin.Forms.Xaml;
     
     
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ContratsPage : Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContratsPage : ContentPage {
         
-        private global::Acr.UserDialogs.IUserDialogs instance = global::Acr.UserDialogs.UserDialogs.Instance;
+        private Acr.UserDialogs.IUserDialogs instance = Acr.UserDialogs.UserDialogs.Instance;
         
         private quadetor.ViewModels.ContratsViewModel viewModel;
         

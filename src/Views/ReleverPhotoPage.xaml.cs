@@ -1,15 +1,13 @@
-#pragma warning disable 1591
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace quadetor.Views {
 	
 	
-	/// <summary>
-	/// ReleverPhotoPage
-	/// </summary>
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class ReleverPhotoPage : global::Xamarin.Forms.ContentPage {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ReleverPhotoPage : ContentPage {
 		
-		private global::quadetor.ViewModels.ReleverPhotoViewModel viewModel;
+		private quadetor.ViewModels.ReleverPhotoViewModel viewModel;
 		
 		public object MyChart { get; private set; }
 		

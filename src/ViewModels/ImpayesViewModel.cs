@@ -81,7 +81,7 @@ namespace quadetor.ViewModels
             // stays null.
             if (App.ConsosList != null)
             {
-                BuildReportHtmlAsync();
+                BuildReportHtml();
             }
 
             FactPaieList = new ObservableCollection<Facture>();
@@ -99,10 +99,9 @@ namespace quadetor.ViewModels
         }
 
         /// <summary>
-        /// Runs synchronously despite the name; any failure is reported to Crashes and ReportHtml
-        /// is left unset.
+        /// Any failure is reported to Crashes and ReportHtml is left unset.
         /// </summary>
-        void BuildReportHtmlAsync ()
+        void BuildReportHtml ()
         {
             NUM_CONTRAT = App.NUM_CONTRAT;
 

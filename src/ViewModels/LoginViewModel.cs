@@ -59,7 +59,7 @@ namespace quadetor.ViewModels
             Build = AppInfo.BuildString;
             OnPropertyChanged("Build");
 
-            CreateCommand = new Command(OpenUrlAsync);
+            CreateCommand = new Command(OpenUrl);
 
             ReinitialiserCommand = new Command(ReinitialiserOpenUrl);
         }
@@ -197,10 +197,9 @@ namespace quadetor.ViewModels
 
 
         /// <summary>
-        /// Despite the name this is synchronous; the browser task is not awaited, so failures
-        /// opening it are not observed here.
+        /// The browser task is not awaited, so failures opening it are not observed here.
         /// </summary>
-        public void OpenUrlAsync()
+        public void OpenUrl()
         {
 
             if (NetworkCheck.IsInternet())
@@ -214,7 +213,7 @@ namespace quadetor.ViewModels
         }
 
         /// <summary>
-        /// Same pattern as OpenUrlAsync, for the password-reset page.
+        /// Same pattern as OpenUrl, for the password-reset page.
         /// </summary>
         public void ReinitialiserOpenUrl()
         {

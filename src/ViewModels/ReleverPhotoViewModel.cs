@@ -249,8 +249,7 @@ namespace quadetor.ViewModels
                 }
             }
 
-            // This is also reached after the early return on IsBusy, because that return leaves
-            // the whole method.
+            // Reached only offline: every path of the connected branch returns.
             dialogs.Alert("Vérifiez votre connexion Internet et réessayer ", "Absence de connexion internet", "ESSAYER DE NOUVEAU");
 
 

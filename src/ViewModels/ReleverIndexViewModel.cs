@@ -292,7 +292,7 @@ namespace quadetor.ViewModels
                     // flags and messages keep their previous or default values.
                     switch (Relevelocal.STATUT_RELEVE)
                     {
-                        case ("ATTENTE"):
+                        case "ATTENTE":
                             Console.WriteLine("ENCOURS2");
                             InfoIsVisible = true;
                             ImageReleveInfoIsVisible = false;
@@ -305,7 +305,7 @@ namespace quadetor.ViewModels
                             MessageDesc = "Veuillez transmettre le relevé d'index de votre compteur!";
                             OnPropertyChanged("MessageDesc");
                             break;
-                        case ("ENCOURS"):
+                        case "ENCOURS":
                             Console.WriteLine("ENCOURS2");
                             InfoIsVisible = true;
                             ImageReleveInfoIsVisible = false;
@@ -317,7 +317,7 @@ namespace quadetor.ViewModels
                             MessageDesc = "Vous pouvez relever votre propre index!";
                             OnPropertyChanged("MessageDesc");
                             break;
-                        case ("FACTURATION_ENCOURS"):
+                        case "FACTURATION_ENCOURS":
                             Console.WriteLine("ENCOURS2");
                             InfoIsVisible = true;
                             SourceImageInfo = "hourglass.png";
@@ -329,7 +329,7 @@ namespace quadetor.ViewModels
                             OnPropertyChanged("MessageTitle");
                             OnPropertyChanged("MessageDesc");
                             break;
-                        case ("FACTURE_SANS_CONSO"):
+                        case "FACTURE_SANS_CONSO":
                             Console.WriteLine("FACTURE_SANS_CONSO");
                             InfoIsVisible = true;
                             SourceImageInfo = "excla.png";
@@ -351,7 +351,7 @@ namespace quadetor.ViewModels
                             OnPropertyChanged("MessageTitle");
                             OnPropertyChanged("MessageDesc");
                             break;
-                        case ("FACTURE_AVEC_CONSO"):
+                        case "FACTURE_AVEC_CONSO":
                             Console.WriteLine("FACTURE_AVEC_CONSO");
                             InfoIsVisible = true;
                             ImageReleveInfoIsVisible = false;

@@ -37,10 +37,10 @@ namespace quadetor.Views
 
         }
         async void OnItemSelected(object sender, SelectedItemChangedEventArgs args) {
-            var factPaie = args.SelectedItem as Releve;
-            if (factPaie == null)
+            var releve = args.SelectedItem as Releve;
+            if (releve == null)
                 return;
-            var releverIndexViewModel = new ReleverIndexViewModel(factPaie);
+            var releverIndexViewModel = new ReleverIndexViewModel(releve);
             var releverIndexPage= new ReleverIndexPage(releverIndexViewModel);
         
             await Navigation.PushModalAsync(releverIndexPage);
